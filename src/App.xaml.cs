@@ -1,0 +1,9 @@
+using System.Windows;
+
+namespace RenbeRex
+{ 
+public partial class App : Application
+{
+}
+
+}
