@@ -1,11 +1,9 @@
-using RenbeRex.Methods;
 using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Media.Media3D;
-using RenbeRex.Properties;
 using System.Windows.Controls.Primitives;
 namespace RenbeRex.UserControls;
 /// <summary>

@@ -1,7 +1,3 @@
-using RenbeRex.Methods;
-using RenbeRex.Models;
-using RenbeRex.Properties;
-
 using System;
 using System.Windows;
 using System.Windows.Controls;
