@@ -10,6 +10,7 @@ using System.Diagnostics;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Threading;
+using System.Windows.Threading;
 
 namespace RenbeRex
 {
@@ -925,9 +926,12 @@ namespace RenbeRex
                 TabControl tabControl = sender as TabControl;
                 var tmp = tabControl.SelectedItem as Gridline;
                 // Only OPTI-LITE tabs redirect the shared itemsControl to a one-item list of the
-                // selected module.
+                // selected module. The OPTI-LITE view that sets itemsControl is built after this
+                // event, so the list is set once the new tab content has loaded.
                 if(tmp != null && tmp.type == "OPTI-LITE"){
-                    GlobalData.itemsControl.ItemsSource = new ObservableCollection<Gridline>(){tmp};
+                    Dispatcher.BeginInvoke(new Action(() => {
+                        GlobalData.itemsControl.ItemsSource = new ObservableCollection<Gridline>(){tmp};
+                    }), DispatcherPriority.Loaded);
                 }
             }
         }
