@@ -22,7 +22,7 @@ public partial class OutputCircles : UserControl
    /// </summary>
    private void onLoad(object sender, RoutedEventArgs e)
    {
-      // The Label's Tag is bound to the row's data, which is read here as the module's MAC.
+      // The Label's Tag is bound to the module's MAC.
       var mac = ((FrameworkElement)sender).Tag;
       string MAC = mac.ToString();
       int outputCount = GlobalData.Active_modules.Devices[GlobalData.Active_modules.GetIDByMAC(MAC)].OutputCount;

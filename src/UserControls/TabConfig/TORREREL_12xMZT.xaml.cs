@@ -26,8 +26,8 @@ namespace RenbeRex.UserControls.TabConfig
 
             string adresss = element.Uid.ToString();
             int id = GlobalData.Active_modules.GetIdByIp(adresss);
-            // "#FFFF0000" is red, the fill every ellipse starts with, so red sends 0 and any other
-            // fill sends 1; the fill itself is not changed here.
+            // "#FFFF0000" is red, the fill while the channel's lp is on, so red sends 0 and any
+            // other fill sends 1; the fill itself is not changed here.
             int status = element.Fill.ToString() == "#FFFF0000" ? 0 : 1;
             // The ellipse Tag is the channel number, for example Tag 3 on red gives "FN,LP,3,0".
             string commd =  "FN,LP," + element.Tag?.ToString() + "," + status.ToString();
