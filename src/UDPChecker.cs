@@ -107,12 +107,8 @@ public class UDPChecker
 
         try
         {
-            // Both sockets are re-armed whichever one fired, so a socket can end up with more than
-            // one pending receive.
-            if (udpClient != null)
-                udpClient.BeginReceive(new AsyncCallback(ReceiveUdp), udpClient);
-            if (udpClient2 != null)
-                udpClient2.BeginReceive(new AsyncCallback(ReceiveUdp), udpClient2);
+            // Only the socket that received is re-armed, so each socket keeps one pending receive.
+            u.BeginReceive(new AsyncCallback(ReceiveUdp), u);
         }
         catch (Exception ex)
         {

@@ -47,7 +47,7 @@ public partial class UploadConfigButton : UserControl
                         // FN commands number channels from 1, so list entry i-1 goes out as
                         // channel i. For example, MonostableDurations[0] = 30 queues
                         // "FN,MONDUR,1,30".
-                        for (var i = 1; i < config.MonostableDurations.Count; i++)
+                        for (var i = 1; i <= config.MonostableDurations.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip,
                                 "FN,MONDUR," + i + "," +
                                 config.MonostableDurations[i - 1]);
@@ -57,62 +57,62 @@ public partial class UploadConfigButton : UserControl
                     // mode per channel from each list, with the MztModes ones later.
                     if (config.InputModes != null)
                     {
-                        for (var i = 1; i < config.InputModes.Count; i++)
+                        for (var i = 1; i <= config.InputModes.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "FN,MODE," + i + "," + config.InputModes[i - 1]);
                     }
 
                     if (config.DurationUps != null)
                     {
-                        for (var i = 1; i < config.DurationUps.Count; i++)
+                        for (var i = 1; i <= config.DurationUps.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "FN,DURUP," + i + "," + config.DurationUps[i - 1]);
                     }
 
                     if (config.MotorStartDelays != null)
                     {
-                        for (var i = 1; i < config.MotorStartDelays.Count; i++)
+                        for (var i = 1; i <= config.MotorStartDelays.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip,
                                 "FN,STARTDELAY," + i + "," + config.MotorStartDelays[i - 1]);
                     }
 
                     if (config.DurationDowns != null)
                     {
-                        for (var i = 1; i < config.DurationDowns.Count; i++)
+                        for (var i = 1; i <= config.DurationDowns.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "FN,DURDOWN," + i + "," + config.DurationDowns[i - 1]);
                     }
 
                     if (config.RampRates != null)
                     {
-                        for (var i = 1; i < config.RampRates.Count; i++)
+                        for (var i = 1; i <= config.RampRates.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "FN,RAMPRATE," + i + "," + config.RampRates[i - 1]);
                     }
                     
                     if (config.Thresholds != null)
                     {
-                        for (var i = 1; i < config.Thresholds.Count; i++)
+                        for (var i = 1; i <= config.Thresholds.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "FN,THRESH," + i + "," + config.Thresholds[i - 1]);
                     }
 
                     if (config.HoldRates != null)
                     {
-                        for (var i = 1; i < config.HoldRates.Count; i++)
+                        for (var i = 1; i <= config.HoldRates.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "FN,HOLDRATE," + i + "," + config.HoldRates[i - 1]);
                     }
 
                     if (config.MinLevels != null)
                     {
-                        for (var i = 1; i < config.MinLevels.Count; i++)
+                        for (var i = 1; i <= config.MinLevels.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "FN,MINLEV," + i + "," + config.MinLevels[i - 1]);
                     }
 
                     if (config.MaxLevels != null)
                     {
-                        for (var i = 1; i < config.MaxLevels.Count; i++)
+                        for (var i = 1; i <= config.MaxLevels.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "FN,MAXLEV," + i + "," + config.MaxLevels[i - 1]);
                     }
 
                     if (config.PresetLevels != null)
                     {
-                        for (var i = 1; i < config.PresetLevels.Count; i++)
+                        for (var i = 1; i <= config.PresetLevels.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "FN,PRESLEV," + i + "," + config.PresetLevels[i - 1]);
                     }
                     
@@ -120,78 +120,78 @@ public partial class UploadConfigButton : UserControl
                     {
                         // Heating setpoints are scaled by 10 before sending. For example, 21.5
                         // becomes "215".
-                        for (var i = 1; i < config.MztHsps.Count; i++)
+                        for (var i = 1; i <= config.MztHsps.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "FN,HSP," + i + "," + (config.MztHsps[i - 1] * 10));
                     }
 
                     if (config.MztCsps != null)
                     {
                         // Cooling setpoints use the same scaling, so 24.5 is sent as "245".
-                        for (var i = 1; i < config.MztCsps.Count; i++)
+                        for (var i = 1; i <= config.MztCsps.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "FN,CSP," + i + "," + (config.MztCsps[i - 1] * 10));
                     }
 
                     if (config.MztSensors != null)
                     {
-                        for (var i = 1; i < config.MztSensors.Count; i++)
+                        for (var i = 1; i <= config.MztSensors.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "FN,SEN," + i + "," + config.MztSensors[i - 1]);
                     }
                     
-                    // Calibration and hysteresis floats are sent unscaled, formatted by the
-                    // current culture.
+                    // Calibration and hysteresis are scaled by 10 like the setpoints, so 1.5 is
+                    // sent as "15".
                     if (config.MztCalibrations != null)
                     {
-                        for (var i = 1; i < config.MztCalibrations.Count; i++)
-                            GlobalData.TCPSendQueueAdd(ip, "FN,CAL," + i + "," + config.MztCalibrations[i - 1]);
+                        for (var i = 1; i <= config.MztCalibrations.Count; i++)
+                            GlobalData.TCPSendQueueAdd(ip, "FN,CAL," + i + "," + (config.MztCalibrations[i - 1] * 10));
                     }
 
                     if (config.MztHysteresis != null)
                     {
-                        for (var i = 1; i < config.MztHysteresis.Count; i++)
-                            GlobalData.TCPSendQueueAdd(ip, "FN,HYS," + i + "," + config.MztHysteresis[i - 1]);
+                        for (var i = 1; i <= config.MztHysteresis.Count; i++)
+                            GlobalData.TCPSendQueueAdd(ip, "FN,HYS," + i + "," + (config.MztHysteresis[i - 1] * 10));
                     }
 
                     if (config.MztMinons != null)
                     {
-                        for (var i = 1; i < config.MztMinons.Count; i++)
+                        for (var i = 1; i <= config.MztMinons.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "FN,MINON," + i + "," + config.MztMinons[i - 1]);
                     }
 
                     if (config.MztMinoffs != null)
                     {
-                        for (var i = 1; i < config.MztMinoffs.Count; i++)
+                        for (var i = 1; i <= config.MztMinoffs.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "FN,MINOFF," + i + "," + config.MztMinoffs[i - 1]);
                     }
 
                     if (config.MztModes != null)
                     {
-                        for (var i = 1; i < config.MztModes.Count; i++)
+                        for (var i = 1; i <= config.MztModes.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "FN,MODE," + i + "," + config.MztModes[i - 1]);
                     }
 
                     // Booleans concatenate as "True" or "False".
                     if (config.MztLps != null)
                     {
-                        for (var i = 1; i < config.MztLps.Count; i++)
+                        for (var i = 1; i <= config.MztLps.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "FN,LP," + i + "," + config.MztLps[i - 1]);
                     }
 
                     if (config.OutChars != null)
                     {
-                        for (var i = 1; i < config.OutChars.Count; i++)
+                        for (var i = 1; i <= config.OutChars.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "FN,CHAR," + i + "," + config.OutChars[i - 1]);
                     }
 
                     if (config.SceneToActivateList != null)
                     {
-                        for (var i = 1; i < config.SceneToActivateList.Count; i++)
+                        for (var i = 1; i <= config.SceneToActivateList.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "FN,SCNO," + i + "," + config.SceneToActivateList[i - 1]);
                     }
 
                     // Dimming puts the state before the channel, as in "FN,DIMMING,ON,1", unlike
                     // the other FN commands.
                     if (config.Dimmings != null)
-                        for (var i = 1; i < config.Dimmings.Count; i++)
+                        for (var i = 1; i <= config.Dimmings.Count; i++)
                             if (config.Dimmings[i - 1])
                                 GlobalData.TCPSendQueueAdd(ip, "FN,DIMMING,ON," + i);
                             else
@@ -225,23 +225,23 @@ public partial class UploadConfigButton : UserControl
                         }
                     }
                     
-                    // These setpoints go out as the raw float, without the x10 scaling used for
-                    // FN,HSP and FN,CSP.
+                    // These setpoints are scaled by 10 like FN,HSP and FN,CSP, so 21.5 is sent as
+                    // "215".
                     if (config.HeatingSetpoints != null)
                     {
-                        for (var i = 1; i < config.HeatingSetpoints.Count; i++)
-                            GlobalData.TCPSendQueueAdd(ip, "OPTI,SETHEATINGSP," + i + "," + config.HeatingSetpoints[i - 1]);
+                        for (var i = 1; i <= config.HeatingSetpoints.Count; i++)
+                            GlobalData.TCPSendQueueAdd(ip, "OPTI,SETHEATINGSP," + i + "," + (config.HeatingSetpoints[i - 1] * 10));
                     }
                     
                     if (config.CoolingSetpoints != null)
                     {
-                        for (var i = 1; i < config.CoolingSetpoints.Count; i++)
-                            GlobalData.TCPSendQueueAdd(ip, "OPTI,SETCOOLINGSP," + i + "," + config.CoolingSetpoints[i - 1]);
+                        for (var i = 1; i <= config.CoolingSetpoints.Count; i++)
+                            GlobalData.TCPSendQueueAdd(ip, "OPTI,SETCOOLINGSP," + i + "," + (config.CoolingSetpoints[i - 1] * 10));
                     }
                     
                     if (config.FanSpeeds != null)
                     {
-                        for (var i = 1; i < config.FanSpeeds.Count; i++)
+                        for (var i = 1; i <= config.FanSpeeds.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "OPTI,SETFANSPEED," + i + "," + config.FanSpeeds[i - 1]);
                     }
 
@@ -249,13 +249,13 @@ public partial class UploadConfigButton : UserControl
                     {
                         // The 1 between channel and value is fixed for every shading entry. For
                         // example, ShadingTimes[0] = 60 queues "OPTI,SETSHADINGTIME,1,1,60".
-                        for (var i = 1; i < config.ShadingTimes.Count; i++)
+                        for (var i = 1; i <= config.ShadingTimes.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "OPTI,SETSHADINGTIME," + i + ",1," + config.ShadingTimes[i - 1]);
                     }
 
                     if (config.ShadingStartDelays != null)
                     {
-                        for (var i = 1; i < config.ShadingStartDelays.Count; i++)
+                        for (var i = 1; i <= config.ShadingStartDelays.Count; i++)
                             GlobalData.TCPSendQueueAdd(ip, "OPTI,SETSHADINGSTARTDELAY," + i + ",1," + config.ShadingStartDelays[i - 1]);
                     }
                 }
