@@ -98,19 +98,19 @@ namespace RenbeRex.UserControls
                 // Setting Text raises TextChanged, so the slots are also reset to the stored
                 // labels. An out-of-range index stops the remaining boxes, and the error is
                 // logged.
-                TB1.Text = GlobalData.Active_modules.Devices[index].OutputLabel_List[0].ToString();
-                TB2.Text = GlobalData.Active_modules.Devices[index].OutputLabel_List[1].ToString();
-                TB3.Text = GlobalData.Active_modules.Devices[index].OutputLabel_List[2].ToString();
-                TB4.Text = GlobalData.Active_modules.Devices[index].OutputLabel_List[3].ToString();
-                TB5.Text = GlobalData.Active_modules.Devices[index].OutputLabel_List[4].ToString();
-                TB6.Text = GlobalData.Active_modules.Devices[index].OutputLabel_List[5].ToString();
-                TB7.Text = GlobalData.Active_modules.Devices[index].OutputLabel_List[6].ToString();
-                TB8.Text = GlobalData.Active_modules.Devices[index].OutputLabel_List[7].ToString();
-                TB9.Text = GlobalData.Active_modules.Devices[index].OutputLabel_List[8].ToString();
-                TB10.Text = GlobalData.Active_modules.Devices[index].OutputLabel_List[9].ToString();
-                TB11.Text = GlobalData.Active_modules.Devices[index].OutputLabel_List[10].ToString();
-                TB12.Text = GlobalData.Active_modules.Devices[index].OutputLabel_List[11].ToString();
-                TB13.Text = GlobalData.Active_modules.Devices[index].OutputLabel_List[12].ToString();
+                TB1.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[0].ToString());
+                TB2.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[1].ToString());
+                TB3.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[2].ToString());
+                TB4.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[3].ToString());
+                TB5.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[4].ToString());
+                TB6.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[5].ToString());
+                TB7.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[6].ToString());
+                TB8.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[7].ToString());
+                TB9.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[8].ToString());
+                TB10.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[9].ToString());
+                TB11.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[10].ToString());
+                TB12.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[11].ToString());
+                TB13.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[12].ToString());
             }
             catch (Exception error)
             {

@@ -99,7 +99,7 @@ public partial class TCPSetParamTextBox : UserControl
     }
     private void XButton_Click(object sender, RoutedEventArgs e)
     {
-        TB1.Text = Value.ToString();
+        TB1.SetCurrentValue(TextBox.TextProperty, Value.ToString());
 
         this.TickButton.Visibility = Visibility.Collapsed; this.XButton.Visibility = Visibility.Collapsed;
     }
