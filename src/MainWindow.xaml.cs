@@ -971,6 +971,7 @@ namespace RenbeRex
             // ItemsSource is set again because the TabControl still points to the old collection
             // instance.
             TabControl1.ItemsSource = GlobalData.Active_modules.Devices;
+            TabControl1.SelectedIndex = 0;
 
             // A new discovery pass fills the fresh list. Old TCP threads keep running.
             new UDPChecker(onUDPrecv,GlobalData.SystemLog.Add);
