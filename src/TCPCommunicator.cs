@@ -35,6 +35,7 @@ public class TCPCommunicator
     /// </summary>
     private string GetInputFromQueue(string ip)
     {
+        lock (RenbeRex.GlobalData.TCPSendQueue)
         for(int i = 0; i<RenbeRex.GlobalData.TCPSendQueue.Count; i++)
         {
             if(i< RenbeRex.GlobalData.TCPSendQueue.Count)

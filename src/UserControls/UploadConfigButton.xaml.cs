@@ -169,11 +169,11 @@ public partial class UploadConfigButton : UserControl
                             GlobalData.TCPSendQueueAdd(ip, "FN,MODE," + i + "," + config.MztModes[i - 1]);
                     }
 
-                    // Booleans concatenate as "True" or "False".
+                    // LP is sent as 1 or 0, as the 12xMZT view sends it.
                     if (config.MztLps != null)
                     {
                         for (var i = 1; i <= config.MztLps.Count; i++)
-                            GlobalData.TCPSendQueueAdd(ip, "FN,LP," + i + "," + config.MztLps[i - 1]);
+                            GlobalData.TCPSendQueueAdd(ip, "FN,LP," + i + "," + (config.MztLps[i - 1] ? 1 : 0));
                     }
 
                     if (config.OutChars != null)
