@@ -1,6 +1,7 @@
 using RenbeRex;
 using System;
 using System.Linq;
+using System.Net;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -30,8 +31,8 @@ namespace RenbeRex
             int Source = SourceBox.SelectedIndex;
             int Target = TargetBox.SelectedIndex;
 
-            // Index 0 is rejected along with no selection (-1), so the first module in the list
-            // can be neither source nor target.
+            // Index 0 is the placeholder entry, not a module, so it is rejected along with no
+            // selection (-1).
             if (Source <= 0 || Target <= 0 || Source >= GlobalData.Active_modules.Devices.Count || Target >= GlobalData.Active_modules.Devices.Count)
             {
                 MessageBox.Show("Invalid selection");
@@ -77,17 +78,17 @@ namespace RenbeRex
                     //Labels
                     string labels = "";
                     // Labels go as one form body over HTTP, output labels first, e.g. two outputs
-                    // and one input give "ol1=A&ol2=B&il1=C"; label text is not escaped.
+                    // and one input give "ol1=A&ol2=B&il1=C"; each label is form-encoded.
                     for (int i = 0; i < GlobalData.Active_modules.Devices[Target].OutputCount; i++)
                     {
                         if (i != 0) labels += "&";
-                        labels += "ol" + (i + 1) + "=" + GlobalData.Active_modules.Devices[Source].OutputLabel_List[i];
+                        labels += "ol" + (i + 1) + "=" + WebUtility.UrlEncode(GlobalData.Active_modules.Devices[Source].OutputLabel_List[i]);
                     }
 
                     for (int i = 0; i < GlobalData.Active_modules.Devices[Target].InputCount; i++)
                     {
                         labels += "&";
-                        labels += "il" + (i + 1) + "=" + GlobalData.Active_modules.Devices[Source].InputLabel_List[i];
+                        labels += "il" + (i + 1) + "=" + WebUtility.UrlEncode(GlobalData.Active_modules.Devices[Source].InputLabel_List[i]);
                     }
                     GlobalData.SystemLog.Add(labels);
                     HTTP_handler.CreatePostRequest(IP, "config.cgi", labels);

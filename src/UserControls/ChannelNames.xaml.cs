@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -71,13 +72,13 @@ namespace RenbeRex.UserControls
                 for (int i = 0; i < GlobalData.Active_modules.Devices[index].OutputCount; i++)
                 {
                     if (i != 0) data = data + "&";
-                    data = data + name1 + (i + 1) + "=" + _SelectedVals[i]; 
+                    data = data + name1 + (i + 1) + "=" + WebUtility.UrlEncode(_SelectedVals[i]); 
                 }
                 // Input labels are sent from the device's stored list, not from the boxes.
                 for (int i = 0; i < GlobalData.Active_modules.Devices[index].InputCount; i++)
                 {
                     data = data + "&";
-                    data = data + name2 + (i + 1) + "=" + GlobalData.Active_modules.Devices[index].InputLabel_List[i];
+                    data = data + name2 + (i + 1) + "=" + WebUtility.UrlEncode(GlobalData.Active_modules.Devices[index].InputLabel_List[i]);
                 }
                 GlobalData.SystemLog.Add(data);
                 HTTP_handler.CreatePostRequest(GlobalData.Active_modules.Devices[index].ip_address, @"config.cgi", data);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Net;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -80,7 +81,7 @@ namespace RenbeRex.UserControls
                 for (int j = 0; j < GlobalData.Active_modules.Devices[id].OutputCount; j++)
                 {
                     if (j != 0) post_data += "&";
-                    post_data += output_type + (j + 1) + "=" + GlobalData.Active_modules.Devices[id].OutputLabel_List[j];
+                    post_data += output_type + (j + 1) + "=" + WebUtility.UrlEncode(GlobalData.Active_modules.Devices[id].OutputLabel_List[j]);
 
                 }
                 // The ampersand comes before every input field because the output fields are
@@ -88,7 +89,7 @@ namespace RenbeRex.UserControls
                 for (int i = 0; i < GlobalData.Active_modules.Devices[id].InputCount; i++)
                 {
                     post_data += "&";
-                    post_data += input_type + (i + 1) + "=" + _SelectedVals[i];
+                    post_data += input_type + (i + 1) + "=" + WebUtility.UrlEncode(_SelectedVals[i]);
                 }
                 GlobalData.SystemLog.Add(post_data);
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -79,11 +80,13 @@ public partial class TCPSetParamTextBox : UserControl
         }
         if (this.Address != null)
         {
-            // These commands send the typed value times ten: "2.5" is sent as 25. float.Parse
-            // throws on text that is not a number.
+            // These commands send the typed value times ten: "2.5" is sent as 25. The value is
+            // read with a point, as the box shows it; text that is not a number sends nothing and
+            // leaves the buttons shown.
             if (SetCommand.Contains("FN,CAL") || SetCommand.Contains("FN,HYS"))
             {
-                GlobalData.TCPSendQueueAdd(this.Address.ToString(), s + ((float.Parse(TB1.Text))*10).ToString());
+                if (!float.TryParse(TB1.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out float value)) return;
+                GlobalData.TCPSendQueueAdd(this.Address.ToString(), s + (value*10).ToString(CultureInfo.InvariantCulture));
             }
             else
             {
