@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
 using System.Text.Json;
 using System.Windows;
@@ -33,7 +34,7 @@ public partial class UploadConfigButton : UserControl
         {
             try
             {
-                var reader = new StreamReader(openFileDialog.FileName);
+                using var reader = new StreamReader(openFileDialog.FileName);
                 var text = reader.ReadToEnd();
                 // Property names are matched case-sensitively by default, and lists absent from
                 // the file stay null so their commands are skipped. A file holding just null gives
@@ -121,14 +122,14 @@ public partial class UploadConfigButton : UserControl
                         // Heating setpoints are scaled by 10 before sending. For example, 21.5
                         // becomes "215".
                         for (var i = 1; i <= config.MztHsps.Count; i++)
-                            GlobalData.TCPSendQueueAdd(ip, "FN,HSP," + i + "," + (config.MztHsps[i - 1] * 10));
+                            GlobalData.TCPSendQueueAdd(ip, "FN,HSP," + i + "," + (config.MztHsps[i - 1] * 10).ToString(CultureInfo.InvariantCulture));
                     }
 
                     if (config.MztCsps != null)
                     {
                         // Cooling setpoints use the same scaling, so 24.5 is sent as "245".
                         for (var i = 1; i <= config.MztCsps.Count; i++)
-                            GlobalData.TCPSendQueueAdd(ip, "FN,CSP," + i + "," + (config.MztCsps[i - 1] * 10));
+                            GlobalData.TCPSendQueueAdd(ip, "FN,CSP," + i + "," + (config.MztCsps[i - 1] * 10).ToString(CultureInfo.InvariantCulture));
                     }
 
                     if (config.MztSensors != null)
@@ -142,13 +143,13 @@ public partial class UploadConfigButton : UserControl
                     if (config.MztCalibrations != null)
                     {
                         for (var i = 1; i <= config.MztCalibrations.Count; i++)
-                            GlobalData.TCPSendQueueAdd(ip, "FN,CAL," + i + "," + (config.MztCalibrations[i - 1] * 10));
+                            GlobalData.TCPSendQueueAdd(ip, "FN,CAL," + i + "," + (config.MztCalibrations[i - 1] * 10).ToString(CultureInfo.InvariantCulture));
                     }
 
                     if (config.MztHysteresis != null)
                     {
                         for (var i = 1; i <= config.MztHysteresis.Count; i++)
-                            GlobalData.TCPSendQueueAdd(ip, "FN,HYS," + i + "," + (config.MztHysteresis[i - 1] * 10));
+                            GlobalData.TCPSendQueueAdd(ip, "FN,HYS," + i + "," + (config.MztHysteresis[i - 1] * 10).ToString(CultureInfo.InvariantCulture));
                     }
 
                     if (config.MztMinons != null)
@@ -230,13 +231,13 @@ public partial class UploadConfigButton : UserControl
                     if (config.HeatingSetpoints != null)
                     {
                         for (var i = 1; i <= config.HeatingSetpoints.Count; i++)
-                            GlobalData.TCPSendQueueAdd(ip, "OPTI,SETHEATINGSP," + i + "," + (config.HeatingSetpoints[i - 1] * 10));
+                            GlobalData.TCPSendQueueAdd(ip, "OPTI,SETHEATINGSP," + i + "," + (config.HeatingSetpoints[i - 1] * 10).ToString(CultureInfo.InvariantCulture));
                     }
                     
                     if (config.CoolingSetpoints != null)
                     {
                         for (var i = 1; i <= config.CoolingSetpoints.Count; i++)
-                            GlobalData.TCPSendQueueAdd(ip, "OPTI,SETCOOLINGSP," + i + "," + (config.CoolingSetpoints[i - 1] * 10));
+                            GlobalData.TCPSendQueueAdd(ip, "OPTI,SETCOOLINGSP," + i + "," + (config.CoolingSetpoints[i - 1] * 10).ToString(CultureInfo.InvariantCulture));
                     }
                     
                     if (config.FanSpeeds != null)
