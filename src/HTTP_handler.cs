@@ -23,10 +23,12 @@ public static class HTTP_handler
             };
             req.Credentials = creds;
         req.Method = "POST";
-        StreamWriter sw = new StreamWriter(req.GetRequestStream());
-        sw.Write(data);
-        sw.Flush();
-        // Throws on a non-success status; the request writer is not disposed on that path.
+        using (StreamWriter sw = new StreamWriter(req.GetRequestStream()))
+        {
+            sw.Write(data);
+            sw.Flush();
+        }
+        // Throws on a non-success status.
         WebResponse resp = req.GetResponse();
         resp.Close();
      }

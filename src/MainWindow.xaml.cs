@@ -296,7 +296,7 @@ namespace RenbeRex
                                     // The white channel for group n sits at index n+8. Group 1
                                     // uses index 9 and group 4 uses index 12. This matches
                                     // rgbGroup+9 in the RGBLEV case below.
-                                    if (GlobalData.Active_modules.Devices[module_id].RGBmodes[int.Parse(parsedcommand[3])-1] == 2) {
+                                    if (GlobalData.Active_modules.Devices[module_id].RGBmodes[(int.Parse(parsedcommand[3])-1)*4] == 2) {
                                         int ch = Math.Min(int.Parse(parsedcommand[4]),Math.Min(int.Parse(parsedcommand[5]),int.Parse(parsedcommand[6])));
                                         GlobalData.Active_modules.Devices[module_id].Levels[int.Parse(parsedcommand[3])+8] = ch;
                                         if(ch > 0)
@@ -356,8 +356,9 @@ namespace RenbeRex
                                     GlobalData.Active_modules.Devices[module_id].outputs[rgbGroup*3+2] = 0;
 
                                 // The white level is kept only when this group is in mode 2. In
-                                // the other modes the white index is left untouched.
-                                if (GlobalData.Active_modules.Devices[module_id].RGBmodes[rgbGroup] == 2) {
+                                // the other modes the white index is left untouched. RGBMODE
+                                // stores the group's mode from index rgbGroup*4.
+                                if (GlobalData.Active_modules.Devices[module_id].RGBmodes[rgbGroup*4] == 2) {
                                     int white = Math.Min(int.Parse(parsedcommand[3]),Math.Min(int.Parse(parsedcommand[4]),int.Parse(parsedcommand[5])));
                                     GlobalData.Active_modules.Devices[module_id].Levels[rgbGroup+9] = white;
                                     if(white > 0)
@@ -817,7 +818,7 @@ namespace RenbeRex
         public string GetMacAddress(string ipAddress)
         {
             string macAddress = string.Empty;
-            Process pProcess = new Process();
+            using Process pProcess = new Process();
 
             pProcess.StartInfo.FileName = "arp";
             pProcess.StartInfo.Arguments = "-a " + ipAddress;
@@ -832,7 +833,7 @@ namespace RenbeRex
             // with ':'.
             string[] substrings = strOutput.Split('-');
 
-            if (substrings.Length >= 8)
+            if (substrings.Length >= 9)
             {
                 macAddress = substrings[3].Substring(Math.Max(0, substrings[3].Length - 2))
                          + ":" + substrings[4] + ":" + substrings[5] + ":" + substrings[6] + ":" + substrings[7] + ":" + substrings[8].Substring(0, 2);
@@ -856,9 +857,8 @@ namespace RenbeRex
             // 7078 is the default TCP port. OPTI-LITE modules use 7980 instead.
             int port = 7078;
 
-            // Replies from this PC's own address are ignored. The own address is taken as the
-            // second entry of the host's address list.
-            if (ip == Dns.GetHostEntry(Dns.GetHostName()).AddressList[1].ToString())
+            // Replies from any of this PC's own addresses are ignored.
+            if (Dns.GetHostEntry(Dns.GetHostName()).AddressList.Any(a => a.ToString() == ip))
                 return false;
             
             string mac;

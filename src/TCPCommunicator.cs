@@ -132,7 +132,7 @@ public class TCPCommunicator
         finally
 
         {
-
+            localtcpclient.Close();
         }
 
     }
