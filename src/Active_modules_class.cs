@@ -43,7 +43,7 @@ public class Active_modules_class
     /// entry and its ip is overwritten. Returns true when the module is not TCPonline, so the
     /// caller knows a connection is needed; returns false for replies with fewer than five fields.
     /// </summary>
-    public bool UpdateItem(string ip_adderss, string[] details)
+    public bool UpdateItem(string ip_address, string[] details)
     {
         bool NEW = false;
         int item_id = int.MaxValue;
@@ -54,7 +54,7 @@ public class Active_modules_class
             if (GetIDByMAC(details[3]) == int.MaxValue)
             {
                 // New item
-                Devices.Add(new Gridline { ip_address = ip_adderss, mac = details[3] });
+                Devices.Add(new Gridline { ip_address = ip_address, mac = details[3] });
                 NEW = true;
             }
             // Looked up again after the add so item_id is valid for both new and known modules.
@@ -246,7 +246,7 @@ public class Active_modules_class
             Devices[item_id].version = "" + details[2];
             Devices[item_id].LastSeen = DateTime.Now;
             Devices[item_id].type = type;
-            Devices[item_id].ip_address = ip_adderss;
+            Devices[item_id].ip_address = ip_address;
 
             #region Setup module dependent
             // Types 12xIO, 12xDIO, 8x10A and RGB&010 are reached only through a full name in the

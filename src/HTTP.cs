@@ -28,7 +28,7 @@ internal class HTTP
         // Stays 0 until a channel element with a number is read; a label before that writes to
         // index -1 and lands in the general catch.
         int index = 0;
-        bool succes = false;
+        bool success = false;
         if (GlobalData.Active_modules.Devices[id].type == "TORREREL-12xIO" 
             || GlobalData.Active_modules.Devices[id].type == "TORREREL-8x16A" 
             || GlobalData.Active_modules.Devices[id].type== "TORREREL-4xSH" 
@@ -56,7 +56,7 @@ internal class HTTP
                                             index = int.Parse(number);
                                             // Success means at least one numbered channel was
                                             // seen, even if a later step throws.
-                                            succes = true;                                            
+                                            success = true;                                            
                                         }
                                         break;
                                     case "label":
@@ -104,7 +104,7 @@ internal class HTTP
         // Always reached, as both catches swallow the exception, so the in-progress flag is
         // cleared on every path.
         GlobalData.Active_modules.Devices[id].IsStatusRequestInProgress = false;
-        GlobalData.Active_modules.Devices[id].accessible= succes;          
-        return succes;
+        GlobalData.Active_modules.Devices[id].accessible= success;          
+        return success;
     }
 }

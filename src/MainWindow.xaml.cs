@@ -265,8 +265,8 @@ namespace RenbeRex
                                     // smallest of R, G and B. For example, 200,150,90 gives white
                                     // 90.
                                     if (GlobalData.Active_modules.Devices[module_id].RGBmodes[0] == 2) {
-                                        int ch = Math.Min(int.Parse(parsedcommand[3]),Math.Min(int.Parse(parsedcommand[4]),int.Parse(parsedcommand[5])));
-                                        GlobalData.Active_modules.Devices[module_id].Levels[3] = ch;
+                                        int white = Math.Min(int.Parse(parsedcommand[3]),Math.Min(int.Parse(parsedcommand[4]),int.Parse(parsedcommand[5])));
+                                        GlobalData.Active_modules.Devices[module_id].Levels[3] = white;
                                     }
                                 }
                                 else if (GlobalData.Active_modules.Devices[module_id].type == "TORREREL-12xPWM"){
@@ -297,9 +297,9 @@ namespace RenbeRex
                                     // uses index 9 and group 4 uses index 12. This matches
                                     // rgbGroup+9 in the RGBLEV case below.
                                     if (GlobalData.Active_modules.Devices[module_id].RGBmodes[(int.Parse(parsedcommand[3])-1)*4] == 2) {
-                                        int ch = Math.Min(int.Parse(parsedcommand[4]),Math.Min(int.Parse(parsedcommand[5]),int.Parse(parsedcommand[6])));
-                                        GlobalData.Active_modules.Devices[module_id].Levels[int.Parse(parsedcommand[3])+8] = ch;
-                                        if(ch > 0)
+                                        int white = Math.Min(int.Parse(parsedcommand[4]),Math.Min(int.Parse(parsedcommand[5]),int.Parse(parsedcommand[6])));
+                                        GlobalData.Active_modules.Devices[module_id].Levels[int.Parse(parsedcommand[3])+8] = white;
+                                        if(white > 0)
                                             GlobalData.Active_modules.Devices[module_id].outputs[int.Parse(parsedcommand[3])+8] = 1;
                                         else
                                             GlobalData.Active_modules.Devices[module_id].outputs[int.Parse(parsedcommand[3])+8] = 0;
@@ -924,13 +924,13 @@ namespace RenbeRex
             if(e.OriginalSource is TabControl)
             {
                 TabControl tabControl = sender as TabControl;
-                var tmp = tabControl.SelectedItem as Gridline;
+                var module = tabControl.SelectedItem as Gridline;
                 // Only OPTI-LITE tabs redirect the shared itemsControl to a one-item list of the
                 // selected module. The OPTI-LITE view that sets itemsControl is built after this
                 // event, so the list is set once the new tab content has loaded.
-                if(tmp != null && tmp.type == "OPTI-LITE"){
+                if(module != null && module.type == "OPTI-LITE"){
                     Dispatcher.BeginInvoke(new Action(() => {
-                        GlobalData.itemsControl.ItemsSource = new ObservableCollection<Gridline>(){tmp};
+                        GlobalData.itemsControl.ItemsSource = new ObservableCollection<Gridline>(){module};
                     }), DispatcherPriority.Loaded);
                 }
             }

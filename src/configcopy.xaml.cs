@@ -65,14 +65,14 @@ namespace RenbeRex
 
                     for (int i = 0; i < GlobalData.Active_modules.Devices[Target].InputCount; i++)
                     {
-                        int l = GlobalData.Active_modules.Devices[Source].InputModes[i];
-                        GlobalData.TCPSendQueueAdd(IP, "FN,MODE," + (i + 1) + "," + l);
+                        int mode = GlobalData.Active_modules.Devices[Source].InputModes[i];
+                        GlobalData.TCPSendQueueAdd(IP, "FN,MODE," + (i + 1) + "," + mode);
                     }
 
                     for (int i = 0; i < GlobalData.Active_modules.Devices[Target].InputCount; i++)
                     {
-                        int l = GlobalData.Active_modules.Devices[Source].SceneToActivate_List[i];
-                        GlobalData.TCPSendQueueAdd(IP, "FN,SCNO," + (i + 1) + "," + l);
+                        int scene = GlobalData.Active_modules.Devices[Source].SceneToActivate_List[i];
+                        GlobalData.TCPSendQueueAdd(IP, "FN,SCNO," + (i + 1) + "," + scene);
                     }
 
                     //Labels
@@ -96,11 +96,11 @@ namespace RenbeRex
                     HTTP.StartThreadForGetinfo(Target);
 
                 }
-                catch (Exception Noconnect)
+                catch (Exception ex)
                 {
                     // Only errors raised here are caught; commands queued before the error stay
                     // queued and are still sent.
-                    MessageBox.Show("Failed" + Noconnect.ToString());
+                    MessageBox.Show("Failed" + ex.ToString());
                     return;
                 }
 

@@ -12,10 +12,9 @@ public partial class debug : Window
     {
         InitializeComponent();
         
-        // The event log fills the bottom grid and the system log the top one, so the grid names do
-        // not match their sources.
-        dataGrid_debug.ItemsSource = GlobalData.EventLog.Entries;
-        dataGridElog.ItemsSource = GlobalData.SystemLog.Entries;
+        // The event log fills the bottom grid and the system log the top one.
+        dataGridEventLog.ItemsSource = GlobalData.EventLog.Entries;
+        dataGridSystemLog.ItemsSource = GlobalData.SystemLog.Entries;
         dataGridCommLog.ItemsSource = GlobalData.CommLog.Entries;
     }
     /// <summary>
@@ -25,8 +24,8 @@ public partial class debug : Window
     private void DataGrid_TargetUpdated(object sender, DataTransferEventArgs e)
     {
         // Scroll to the last item in the system log DataGrid
-        if (dataGridElog.Items.Count > 0)
-            dataGridElog.ScrollIntoView(dataGridElog.Items.GetItemAt(dataGridElog.Items.Count - 1));
+        if (dataGridSystemLog.Items.Count > 0)
+            dataGridSystemLog.ScrollIntoView(dataGridSystemLog.Items.GetItemAt(dataGridSystemLog.Items.Count - 1));
 
         // Scroll to the last item in the comm log DataGrid
         if (dataGridCommLog.Items.Count > 0)

@@ -60,25 +60,25 @@ namespace RenbeRex.UserControls
             {
                 int index = GlobalData.Active_modules.GetIDByMAC(MAC.Text.ToString());
                 string data = "";
-                string name1 = "ol";
-                string name2 = "il";
+                string output_type = "ol";
+                string input_type = "il";
                 if (GlobalData.Active_modules.Devices[index].type == "TORREREL-RGB&010")
                 {
-                    name1 = "lab";
-                    name2 = "ilab";
+                    output_type = "lab";
+                    input_type = "ilab";
                 }
                 // Two outputs and one input give, for example, "ol1=A&ol2=B&il1=C". Only the first
                 // pair has no leading "&".
                 for (int i = 0; i < GlobalData.Active_modules.Devices[index].OutputCount; i++)
                 {
                     if (i != 0) data = data + "&";
-                    data = data + name1 + (i + 1) + "=" + WebUtility.UrlEncode(_SelectedVals[i]); 
+                    data = data + output_type + (i + 1) + "=" + WebUtility.UrlEncode(_SelectedVals[i]); 
                 }
                 // Input labels are sent from the device's stored list, not from the boxes.
                 for (int i = 0; i < GlobalData.Active_modules.Devices[index].InputCount; i++)
                 {
                     data = data + "&";
-                    data = data + name2 + (i + 1) + "=" + WebUtility.UrlEncode(GlobalData.Active_modules.Devices[index].InputLabel_List[i]);
+                    data = data + input_type + (i + 1) + "=" + WebUtility.UrlEncode(GlobalData.Active_modules.Devices[index].InputLabel_List[i]);
                 }
                 GlobalData.SystemLog.Add(data);
                 HTTP_handler.CreatePostRequest(GlobalData.Active_modules.Devices[index].ip_address, @"config.cgi", data);

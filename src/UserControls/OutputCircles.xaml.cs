@@ -23,9 +23,8 @@ public partial class OutputCircles : UserControl
    private void onLoad(object sender, RoutedEventArgs e)
    {
       // The Label's Tag is bound to the module's MAC.
-      var mac = ((FrameworkElement)sender).Tag;
-      string MAC = mac.ToString();
-      int outputCount = GlobalData.Active_modules.Devices[GlobalData.Active_modules.GetIDByMAC(MAC)].OutputCount;
+      string mac = ((FrameworkElement)sender).Tag.ToString();
+      int outputCount = GlobalData.Active_modules.Devices[GlobalData.Active_modules.GetIDByMAC(mac)].OutputCount;
       if (outputCount > 0)
       {
          ELLIPSE1.Visibility = Visibility.Visible;
@@ -86,7 +85,7 @@ public partial class OutputCircles : UserControl
    /// </summary>
    private void EllipseMouseDown(object sender, MouseButtonEventArgs e)
    {
-      string Channel = ((Ellipse)sender).Tag.ToString();
+      string channel = ((Ellipse)sender).Tag.ToString();
       string mac = ((Label)MAC).Tag.ToString();
       string ip = GlobalData.Active_modules.Devices[GlobalData.Active_modules.GetIDByMAC(mac)].ip_address;
       int id = GlobalData.Active_modules.GetIDByMAC(mac);
@@ -94,12 +93,12 @@ public partial class OutputCircles : UserControl
       {
          // Ellipse tags are 1-based and Levels is 0-based. Any nonzero level sends 0 (off); a
          // level of 0 sends 255 (full).
-         int Data = GlobalData.Active_modules.Devices[id].Levels[int.Parse(Channel)-1] > 0 ? 0 : 255;
-         GlobalData.TCPSendQueueAdd(ip, "FN,RAMP," + Channel + "," + Data);
+         int level = GlobalData.Active_modules.Devices[id].Levels[int.Parse(channel)-1] > 0 ? 0 : 255;
+         GlobalData.TCPSendQueueAdd(ip, "FN,RAMP," + channel + "," + level);
       }
       else
       {
-         GlobalData.TCPSendQueueAdd(ip, "FN,TOG," + Channel);
+         GlobalData.TCPSendQueueAdd(ip, "FN,TOG," + channel);
       }
    }
 }

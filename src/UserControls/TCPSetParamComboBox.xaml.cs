@@ -39,7 +39,7 @@ public partial class TCPSetParamComboBox : UserControl
     public TCPSetParamComboBox()
     {
         InitializeComponent();
-        LayoutRoot1.DataContext = this;
+        LayoutRoot.DataContext = this;
     }
     private ComboBox cmb;
     /// <summary>

@@ -61,7 +61,7 @@ namespace RenbeRex.UserControls
         {
             var tag = ((FrameworkElement)sender).Tag;
             string channel = tag.ToString();
-            whatever(sender, channel);
+            ToggleShutter(sender, channel);
 
         }
 
@@ -69,13 +69,13 @@ namespace RenbeRex.UserControls
         {
             var tag = ((FrameworkElement)sender).Tag;
             string channel = tag.ToString();
-            whatever(sender, channel);
+            ToggleShutter(sender, channel);
         }
 
         /// <summary>
         /// Toggles a shutter. The parent's Uid gives the 0-based unit index, which is sent 1-based.
         /// </summary>
-        private void whatever(object sender, string channel)
+        private void ToggleShutter(object sender, string channel)
         {
             int channelInt = int.Parse(channel);
             UIElement uiElement = VisualTreeHelper.GetParent((DependencyObject)sender) as UIElement;

@@ -54,16 +54,16 @@ namespace RenbeRex.UserControls
 		private void RectangleMouseDown(object sender, MouseButtonEventArgs e)
 		{
 			string channel = ((Rectangle)sender).Tag.ToString();
-			whatever(channel);
+			ToggleChannel(channel);
 		}
 
 		private void BorderMouseDown(object sender, MouseButtonEventArgs e)
 		{
 			string channel = ((Border)sender).Tag.ToString();
-			whatever(channel);
+			ToggleChannel(channel);
 		}
 
-		private void whatever(string channel)
+		private void ToggleChannel(string channel)
 		{
 			string mac = ((Label)MAC).Tag.ToString();
 			string ip = GlobalData.Active_modules.Devices[GlobalData.Active_modules.GetIDByMAC(mac)].ip_address;

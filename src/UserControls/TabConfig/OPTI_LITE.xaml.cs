@@ -27,8 +27,8 @@ namespace RenbeRex.UserControls.TabConfig {
         /// </summary>
         public void Clear(object sender, RoutedEventArgs args) {
 
-            Button myTextBox = sender as Button;
-            int index = GlobalData.Active_modules.GetIdByIp(myTextBox.Uid);
+            Button button = sender as Button;
+            int index = GlobalData.Active_modules.GetIdByIp(button.Uid);
             GlobalData.Active_modules.Devices[index].Commands = "";
         }
 
@@ -37,16 +37,16 @@ namespace RenbeRex.UserControls.TabConfig {
         /// </summary>
         private void Slider_DragCompleted(object sender, DragCompletedEventArgs e) {
 
-            Slider myTextBox = sender as Slider;
+            Slider slider = sender as Slider;
             // The slider sits in a StackPanel inside the template Grid, so two parent steps reach
             // the Grid whose Uid holds the row index.
-            UIElement grid = VisualTreeHelper.GetParent(myTextBox as DependencyObject) as UIElement;
-            UIElement grid2 = VisualTreeHelper.GetParent(grid as DependencyObject) as UIElement;
-            int index = GlobalData.Active_modules.GetIdByIp(myTextBox.Tag.ToString());
+            UIElement panel = VisualTreeHelper.GetParent(slider) as UIElement;
+            UIElement grid = VisualTreeHelper.GetParent(panel) as UIElement;
+            int index = GlobalData.Active_modules.GetIdByIp(slider.Tag.ToString());
             // The row index is zero-based for RampRates but sent one-based; fader Uid 1 to 4 picks
             // ramp rate 0 to 3. Row 0, fader 2 at 55.4 sends "OPTI,RAMP,1,2,55," plus
             // RampRates[0][1].
-            GlobalData.TCPSendQueueAdd(myTextBox.Tag.ToString(), "OPTI,RAMP," + (int.Parse(grid2.Uid) + 1).ToString() + "," + myTextBox.Uid + "," + Math.Round(myTextBox.Value).ToString() + "," + GlobalData.Active_modules.Devices[index].RampRates[int.Parse(grid2.Uid)][int.Parse(myTextBox.Uid) - 1]);
+            GlobalData.TCPSendQueueAdd(slider.Tag.ToString(), "OPTI,RAMP," + (int.Parse(grid.Uid) + 1).ToString() + "," + slider.Uid + "," + Math.Round(slider.Value).ToString() + "," + GlobalData.Active_modules.Devices[index].RampRates[int.Parse(grid.Uid)][int.Parse(slider.Uid) - 1]);
         }
     }
 }

@@ -24,14 +24,14 @@ namespace RenbeRex.UserControls.TabConfig
         {
             Ellipse element = sender as Ellipse;
 
-            string adresss = element.Uid.ToString();
-            int id = GlobalData.Active_modules.GetIdByIp(adresss);
+            string address = element.Uid.ToString();
+            int id = GlobalData.Active_modules.GetIdByIp(address);
             // "#FFFF0000" is red, the fill while the channel's lp is on, so red sends 0 and any
             // other fill sends 1; the fill itself is not changed here.
             int status = element.Fill.ToString() == "#FFFF0000" ? 0 : 1;
             // The ellipse Tag is the channel number, for example Tag 3 on red gives "FN,LP,3,0".
-            string commd =  "FN,LP," + element.Tag?.ToString() + "," + status.ToString();
-            GlobalData.TCPSendQueueAdd(adresss, commd);
+            string command =  "FN,LP," + element.Tag?.ToString() + "," + status.ToString();
+            GlobalData.TCPSendQueueAdd(address, command);
         }
     }
 }

@@ -31,14 +31,14 @@ namespace RenbeRex.UserControls.TabConfig
         {
             Ellipse element = sender as Ellipse;
 
-            string adresss = element.Uid.ToString();
-            int id = GlobalData.Active_modules.GetIdByIp(adresss);
+            string address = element.Uid.ToString();
+            int id = GlobalData.Active_modules.GetIdByIp(address);
             // A red fill sends OFF and any other fill sends ON; unlike the output tab, the state
             // comes before the channel.
             string status = element.Fill.ToString() == "#FFFF0000" ? "OFF" : "ON";
             // For example, a red ellipse with Tag 5 gives "FN,DIMMING,OFF,5".
-            string commd = "FN,DIMMING," + status + "," + element.Tag?.ToString();
-            GlobalData.TCPSendQueueAdd(adresss, commd);
+            string command = "FN,DIMMING," + status + "," + element.Tag?.ToString();
+            GlobalData.TCPSendQueueAdd(address, command);
         }
     }
 

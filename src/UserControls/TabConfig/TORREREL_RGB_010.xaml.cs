@@ -22,10 +22,10 @@ namespace RenbeRex.UserControls.TabConfig {
         /// </summary>
         public void Clear(object sender, RoutedEventArgs args) {
 
-            Button myTextBox = sender as Button;
+            Button button = sender as Button;
             // The Clear button's Uid carries the module IP, bound in the XAML; the result is used
             // as an index into Devices.
-            int index = GlobalData.Active_modules.GetIdByIp(myTextBox.Uid);
+            int index = GlobalData.Active_modules.GetIdByIp(button.Uid);
             GlobalData.Active_modules.Devices[index].Commands = "";
         }
 
@@ -34,8 +34,8 @@ namespace RenbeRex.UserControls.TabConfig {
         /// </summary>
         private void Slider_DragCompleted(object sender, System.Windows.Controls.Primitives.DragCompletedEventArgs e) {
 
-            Slider myTextBox = sender as Slider;
-            int index = GlobalData.Active_modules.GetIdByIp(myTextBox.Tag.ToString());
+            Slider slider = sender as Slider;
+            int index = GlobalData.Active_modules.GetIdByIp(slider.Tag.ToString());
             // Only this exact type string takes the colour path; any other type sends every fader
             // as a plain channel ramp using its Uid.
             if (GlobalData.Active_modules.Devices[index].type == "TORREREL-RGB&010") {
@@ -48,23 +48,23 @@ namespace RenbeRex.UserControls.TabConfig {
 
                 // Uids 1 to 3 are red, green and blue; the value is truncated, not rounded, e.g.
                 // 42.7 gives 42.
-                if (int.Parse(myTextBox.Uid) == 1) {
-                    R = (int)myTextBox.Value;
-                    GlobalData.TCPSendQueueAdd(myTextBox.Tag.ToString(), "FN,RGBRAMP," + R.ToString() + "," + G.ToString() + "," + B.ToString());
-                } else if (int.Parse(myTextBox.Uid) == 2) {
-                    G = (int)myTextBox.Value;
-                    GlobalData.TCPSendQueueAdd(myTextBox.Tag.ToString(), "FN,RGBRAMP," + R.ToString() + "," + G.ToString() + "," + B.ToString());
-                } else if (int.Parse(myTextBox.Uid) == 3) {
-                    B = (int)myTextBox.Value;
-                    GlobalData.TCPSendQueueAdd(myTextBox.Tag.ToString(), "FN,RGBRAMP," + R.ToString() + "," + G.ToString() + "," + B.ToString());
+                if (int.Parse(slider.Uid) == 1) {
+                    R = (int)slider.Value;
+                    GlobalData.TCPSendQueueAdd(slider.Tag.ToString(), "FN,RGBRAMP," + R.ToString() + "," + G.ToString() + "," + B.ToString());
+                } else if (int.Parse(slider.Uid) == 2) {
+                    G = (int)slider.Value;
+                    GlobalData.TCPSendQueueAdd(slider.Tag.ToString(), "FN,RGBRAMP," + R.ToString() + "," + G.ToString() + "," + B.ToString());
+                } else if (int.Parse(slider.Uid) == 3) {
+                    B = (int)slider.Value;
+                    GlobalData.TCPSendQueueAdd(slider.Tag.ToString(), "FN,RGBRAMP," + R.ToString() + "," + G.ToString() + "," + B.ToString());
                 } else {
                     // Faders past the colour ones are shifted down by one, so Uid 4 ramps channel
                     // 3.
-                    GlobalData.TCPSendQueueAdd(myTextBox.Tag.ToString(), "FN,RAMP," + (int.Parse(myTextBox.Uid) - 1).ToString() + "," + Math.Round(myTextBox.Value).ToString());
+                    GlobalData.TCPSendQueueAdd(slider.Tag.ToString(), "FN,RAMP," + (int.Parse(slider.Uid) - 1).ToString() + "," + Math.Round(slider.Value).ToString());
                 }
             }
             else {
-                GlobalData.TCPSendQueueAdd(myTextBox.Tag.ToString(), "FN,RAMP," + myTextBox.Uid + "," + Math.Round(myTextBox.Value).ToString());
+                GlobalData.TCPSendQueueAdd(slider.Tag.ToString(), "FN,RAMP," + slider.Uid + "," + Math.Round(slider.Value).ToString());
             }
         }
     }

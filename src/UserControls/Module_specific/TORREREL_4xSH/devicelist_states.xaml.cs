@@ -20,7 +20,7 @@ namespace RenbeRex.UserControls.Module_specific.TORREREL_4xSH {
         /// <summary>
         /// A level text has been changed
         /// </summary>
-        private void TextChanged_(object sender, TextChangedEventArgs e) {
+        private void TextChanged(object sender, TextChangedEventArgs e) {
 
             try {
 
