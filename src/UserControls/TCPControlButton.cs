@@ -43,15 +43,15 @@ namespace RenbeRex.UserControls
 		private void TheButton_Click(object sender, RoutedEventArgs e)
 		{
 			string newCommand = Command;
-			UIElement a = VisualTreeHelper.GetParent((System.Windows.DependencyObject)sender) as UIElement;
-			a = VisualTreeHelper.GetParent((System.Windows.DependencyObject)a) as UIElement;
-			a = VisualTreeHelper.GetParent((System.Windows.DependencyObject)a) as UIElement;
-			a = VisualTreeHelper.GetParent((System.Windows.DependencyObject)a) as UIElement;
-			a = VisualTreeHelper.GetParent((System.Windows.DependencyObject)a) as UIElement;
-			UIElement parent = VisualTreeHelper.GetParent((System.Windows.DependencyObject)a) as UIElement;
-			a = VisualTreeHelper.GetParent((System.Windows.DependencyObject)parent) as UIElement;
-			a = VisualTreeHelper.GetParent((System.Windows.DependencyObject)a) as UIElement;
-			string ip = a.Uid;
+			UIElement ancestor = VisualTreeHelper.GetParent((DependencyObject)sender) as UIElement;
+			ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+			ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+			ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+			ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+			UIElement parent = VisualTreeHelper.GetParent(ancestor) as UIElement;
+			ancestor = VisualTreeHelper.GetParent(parent) as UIElement;
+			ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+			string ip = ancestor.Uid;
 			int id = GlobalData.Active_modules.GetIdByIp(ip);
 
 

@@ -64,43 +64,40 @@ public partial class TCPSetParamComboBox : UserControl
         catch (Exception f) { GlobalData.SystemLog.Add("9168 : " + f); }
     }
     /// <summary>
-    /// Queues the set-command built from SetCommand, the selected index and a target id.
+    /// Queues the set-command built from SetCommand, the selected index and a target address.
     /// </summary>
     private void TickButton_Click(object sender, RoutedEventArgs e)
     {
         string s = SetCommand;
 
-        //父層_1
-        UIElement C = VisualTreeHelper.GetParent(sender as DependencyObject) as UIElement;
-        C = VisualTreeHelper.GetParent(C as DependencyObject) as UIElement;
-        C = VisualTreeHelper.GetParent(C as DependencyObject) as UIElement;
-        C = VisualTreeHelper.GetParent(C as DependencyObject) as UIElement;
-        C = VisualTreeHelper.GetParent(C as DependencyObject) as UIElement;
+        UIElement ancestor = VisualTreeHelper.GetParent(sender as DependencyObject) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
 
-        //父層_2
-        UIElement B = VisualTreeHelper.GetParent(C as DependencyObject) as UIElement;
-        C = VisualTreeHelper.GetParent(B as DependencyObject) as UIElement;
-        //父層_3
-        C = VisualTreeHelper.GetParent(C as DependencyObject) as UIElement;
-        C = VisualTreeHelper.GetParent(C as DependencyObject) as UIElement;
-        C = VisualTreeHelper.GetParent(C as DependencyObject) as UIElement;
-        C = VisualTreeHelper.GetParent(C as DependencyObject) as UIElement;
-        //父層_4
-        UIElement A = VisualTreeHelper.GetParent(C as DependencyObject) as UIElement;
+        UIElement row = VisualTreeHelper.GetParent(ancestor) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(row) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
 
-        string id = A.Uid;
+        string ip = ancestor.Uid;
 
         if (SetCommand.Contains("OPTI,SENSORSELECT"))
         {
-            // B's Uid must parse as an integer; it is sent one-based, so a Uid of 0 inserts "1,".
-            int r = int.Parse(B.Uid) + 1;
+            // The row's Uid must parse as an integer; it is sent one-based, so a Uid of 0 inserts
+            // "1,".
+            int r = int.Parse(row.Uid) + 1;
             // Inserts at a fixed character offset, so SetCommand must carry this exact prefix at
             // its start.
             s = SetCommand.Insert(18, r.ToString() + ",");
         }
         else if (SetCommand.Contains("OPTI,SETFANSPEED"))
         {
-            int r = int.Parse(B.Uid) + 1;
+            int r = int.Parse(row.Uid) + 1;
             s = SetCommand.Insert(17, r.ToString() + ",");
         }
         // An explicit Address takes precedence over the Uid of the ancestor found above.
@@ -110,7 +107,7 @@ public partial class TCPSetParamComboBox : UserControl
         }
         else
         {
-            GlobalData.TCPSendQueueAdd(id, s + cmb.SelectedIndex.ToString());
+            GlobalData.TCPSendQueueAdd(ip, s + cmb.SelectedIndex.ToString());
         }
          
         this.TickButton.Visibility = Visibility.Collapsed; this.XButton.Visibility = Visibility.Collapsed;

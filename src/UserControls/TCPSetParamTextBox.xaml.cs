@@ -42,40 +42,40 @@ public partial class TCPSetParamTextBox : UserControl
     {   
         string s = SetCommand;
 
-        // Fixed ancestor depths: A is six levels up and C twelve, so changing the host's nesting
-        // breaks both lookups.
-        UIElement B = VisualTreeHelper.GetParent(sender as DependencyObject) as UIElement;
-        B = VisualTreeHelper.GetParent(B as DependencyObject) as UIElement;
-        B = VisualTreeHelper.GetParent(B as DependencyObject) as UIElement;
-        B = VisualTreeHelper.GetParent(B as DependencyObject) as UIElement;
-        B = VisualTreeHelper.GetParent(B as DependencyObject) as UIElement;
+        // Fixed ancestor depths: the row is six levels up and the module twelve, so changing the
+        // host's nesting breaks both lookups.
+        UIElement ancestor = VisualTreeHelper.GetParent(sender as DependencyObject) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
 
-        UIElement A = VisualTreeHelper.GetParent(B as DependencyObject) as UIElement;
-        B = VisualTreeHelper.GetParent(A as DependencyObject) as UIElement;
-        B = VisualTreeHelper.GetParent(B as DependencyObject) as UIElement;
-        B = VisualTreeHelper.GetParent(B as DependencyObject) as UIElement;
-        B = VisualTreeHelper.GetParent(B as DependencyObject) as UIElement;
-        B = VisualTreeHelper.GetParent(B as DependencyObject) as UIElement;
+        UIElement row = VisualTreeHelper.GetParent(ancestor) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(row) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+        ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
 
-        UIElement C = VisualTreeHelper.GetParent(B as DependencyObject) as UIElement;
-        string id = C.Uid;
+        ancestor = VisualTreeHelper.GetParent(ancestor) as UIElement;
+        string ip = ancestor.Uid;
 
         // A plain if, not else-if: a command matching both this and a later check gets the later
         // insertion, made on the original SetCommand.
         if(SetCommand.Contains("OPTI,SETRAMPRATE"))
         {
-            int r = int.Parse(A.Uid) + 1;
+            int r = int.Parse(row.Uid) + 1;
             // Offsets 17, 20 and 26 assume the matched text sits at the start of SetCommand.
             s = SetCommand.Insert(17, r.ToString()+",");
         }
         if (SetCommand.Contains("OPTI,SETSHADINGTIME"))
         {
-            int r = int.Parse(A.Uid)+1;
+            int r = int.Parse(row.Uid)+1;
             s = SetCommand.Insert(20, r.ToString() + ",");
         }
         else if (SetCommand.Contains("OPTI,SETSHADINGSTARTDELAY"))
         {
-            int r = int.Parse(A.Uid) + 1;
+            int r = int.Parse(row.Uid) + 1;
             s = SetCommand.Insert(26, r.ToString() + ",");
         }
         if (this.Address != null)
@@ -95,8 +95,8 @@ public partial class TCPSetParamTextBox : UserControl
         }
         else
         {
-            // Without an Address the text goes to the ancestor's id with no scaling.
-            GlobalData.TCPSendQueueAdd(id, s + TB1.Text);
+            // Without an Address the text goes to the ancestor's address with no scaling.
+            GlobalData.TCPSendQueueAdd(ip, s + TB1.Text);
         }
         this.TickButton.Visibility = Visibility.Collapsed; this.XButton.Visibility = Visibility.Collapsed;
     }
