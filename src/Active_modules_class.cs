@@ -130,7 +130,7 @@ public class Active_modules_class
                     new ObservableCollection<int>() { 0, 0, 0, 0 },
                     new ObservableCollection<int>() { 0, 0, 0, 0 },
                     new ObservableCollection<int>() { 0, 0, 0, 0 }
-                }; ;
+                };
                 Devices[item_id].RampRates = new ObservableCollection<ObservableCollection<int>>()
                 {
                     new ObservableCollection<int>() { 0, 0, 0, 0 },
@@ -241,9 +241,9 @@ public class Active_modules_class
 
             //Setup common
 
-            Devices[item_id].hostname = ("" + details[4]);
+            Devices[item_id].hostname = details[4];
             Devices[item_id].mac = details[3];
-            Devices[item_id].version = "" + details[2];
+            Devices[item_id].version = details[2];
             Devices[item_id].LastSeen = DateTime.Now;
             Devices[item_id].type = type;
             Devices[item_id].ip_address = ip_address;

@@ -11,7 +11,7 @@ public static class HTTP_handler
         // Blocks the calling thread 100 ms before every request, which spaces out consecutive
         // requests to a module.
         Task.Delay(100).Wait();
-        HttpWebRequest req = (HttpWebRequest)WebRequest.CreateHttp("http://" + address + "/" + uri);
+        HttpWebRequest req = WebRequest.CreateHttp("http://" + address + "/" + uri);
         // With no proxy, requests go straight to the module's address.
         req.Proxy = null;
         
@@ -35,7 +35,7 @@ public static class HTTP_handler
     public static WebRequest CreateGetRequest(string address, string uri)
     {
         Task.Delay(100).Wait();
-        HttpWebRequest req = (HttpWebRequest)WebRequest.CreateHttp("http://" + address + "/" + uri);
+        HttpWebRequest req = WebRequest.CreateHttp("http://" + address + "/" + uri);
         req.Proxy = null;
 
         var creds = new CredentialCache();

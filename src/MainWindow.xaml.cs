@@ -754,7 +754,6 @@ namespace RenbeRex
                             // saved by an earlier NANOS reply. Before that reply, Nanos may not
                             // hold this slot and the line goes to the malformed-line handler.
                             var nanos = GlobalData.Active_modules.Devices[module_id].Nanos[int.Parse(parsedcommand[2])-1];
-                            var instrumentationList = new ObservableCollection<int>();
 
                             if (nanos.Contains("4xPWM")) {
                                 GlobalData.Active_modules.Devices[module_id].PWMLevels[int.Parse(parsedcommand[2])-1][int.Parse(parsedcommand[3])-1] = int.Parse(parsedcommand[4]);

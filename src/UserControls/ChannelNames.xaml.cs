@@ -43,7 +43,7 @@ namespace RenbeRex.UserControls
                 // Tag holds the box's 1-based channel number. A box without a numeric Tag throws,
                 // and the error is only logged.
                 int index = int.Parse(((TextBox)sender).Tag.ToString());
-                string data = (sender as TextBox).Text.ToString();
+                string data = (sender as TextBox).Text;
                 _SelectedVals[index - 1] = data;
             }
             catch (Exception error)
@@ -58,7 +58,7 @@ namespace RenbeRex.UserControls
             SaveCancel.Visibility = Visibility.Hidden;
             try
             {
-                int index = GlobalData.Active_modules.GetIDByMAC(MAC.Text.ToString());
+                int index = GlobalData.Active_modules.GetIDByMAC(MAC.Text);
                 string data = "";
                 string output_type = "ol";
                 string input_type = "il";
@@ -95,23 +95,23 @@ namespace RenbeRex.UserControls
             SaveCancel.Visibility = Visibility.Hidden;
             try
             {
-                int index = GlobalData.Active_modules.GetIDByMAC(MAC.Text.ToString());
+                int index = GlobalData.Active_modules.GetIDByMAC(MAC.Text);
                 // Setting Text raises TextChanged, so the slots are also reset to the stored
                 // labels. An out-of-range index stops the remaining boxes, and the error is
                 // logged.
-                TB1.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[0].ToString());
-                TB2.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[1].ToString());
-                TB3.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[2].ToString());
-                TB4.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[3].ToString());
-                TB5.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[4].ToString());
-                TB6.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[5].ToString());
-                TB7.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[6].ToString());
-                TB8.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[7].ToString());
-                TB9.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[8].ToString());
-                TB10.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[9].ToString());
-                TB11.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[10].ToString());
-                TB12.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[11].ToString());
-                TB13.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[12].ToString());
+                TB1.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[0]);
+                TB2.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[1]);
+                TB3.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[2]);
+                TB4.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[3]);
+                TB5.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[4]);
+                TB6.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[5]);
+                TB7.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[6]);
+                TB8.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[7]);
+                TB9.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[8]);
+                TB10.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[9]);
+                TB11.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[10]);
+                TB12.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[11]);
+                TB13.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[index].OutputLabel_List[12]);
             }
             catch (Exception error)
             {

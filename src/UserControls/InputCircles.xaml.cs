@@ -19,8 +19,7 @@ namespace RenbeRex.UserControls
         /// </summary>
         private void onLoad(object sender, RoutedEventArgs e)
         {
-            var tag = ((Label)sender).Tag;
-            string mac = tag.ToString();
+            string mac = ((Label)sender).Tag.ToString();
             int inputs = GlobalData.Active_modules.Devices[GlobalData.Active_modules.GetIDByMAC(mac)].InputCount;
 
             // Ellipse n is made visible when InputCount is at least n, so 5 shows ELLIPSE1 to

@@ -44,9 +44,8 @@ namespace RenbeRex.UserControls
         {
             try
             {
-                var tag = ((FrameworkElement)sender).Tag;
-                int inputid = int.Parse(tag.ToString());
-                string text = (sender as TextBox).Text.ToString();
+                int inputid = int.Parse(((FrameworkElement)sender).Tag.ToString());
+                string text = (sender as TextBox).Text;
                 _SelectedVals[inputid - 1] = text;
             }
             catch (Exception ex)
@@ -66,7 +65,7 @@ namespace RenbeRex.UserControls
 
             try
             {
-                int id = GlobalData.Active_modules.GetIDByMAC(MAC.Text.ToString());
+                int id = GlobalData.Active_modules.GetIDByMAC(MAC.Text);
 
                 string post_data = "";
                 string input_type = "il";
@@ -113,20 +112,20 @@ namespace RenbeRex.UserControls
             try
             {
                 //// get the current module
-                int id = GlobalData.Active_modules.GetIDByMAC(MAC.Text.ToString());
+                int id = GlobalData.Active_modules.GetIDByMAC(MAC.Text);
 
-                TB1.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[0].ToString());
-                TB2.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[1].ToString());
-                TB3.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[2].ToString());
-                TB4.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[3].ToString());
-                TB5.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[4].ToString());
-                TB6.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[5].ToString());
-                TB7.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[6].ToString());
-                TB8.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[7].ToString());
-                TB9.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[8].ToString());
-                TB10.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[9].ToString());
-                TB11.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[10].ToString());
-                TB12.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[11].ToString());
+                TB1.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[0]);
+                TB2.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[1]);
+                TB3.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[2]);
+                TB4.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[3]);
+                TB5.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[4]);
+                TB6.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[5]);
+                TB7.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[6]);
+                TB8.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[7]);
+                TB9.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[8]);
+                TB10.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[9]);
+                TB11.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[10]);
+                TB12.SetCurrentValue(TextBox.TextProperty, GlobalData.Active_modules.Devices[id].InputLabel_List[11]);
 
             }
             catch (Exception ex)

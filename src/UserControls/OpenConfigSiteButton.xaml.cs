@@ -19,8 +19,7 @@ namespace RenbeRex.UserControls
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            var tag = ConfigButton.Tag;
-            string ip = tag.ToString();
+            string ip = ConfigButton.Tag.ToString();
             System.Diagnostics.ProcessStartInfo sInfo = new System.Diagnostics.ProcessStartInfo("http://admin:PASSWORD_PLACEHOLDER@" + ip + "/?")
             {
                 UseShellExecute = true,

@@ -86,7 +86,7 @@ public partial class OutputCircles : UserControl
    private void EllipseMouseDown(object sender, MouseButtonEventArgs e)
    {
       string channel = ((Ellipse)sender).Tag.ToString();
-      string mac = ((Label)MAC).Tag.ToString();
+      string mac = MAC.Tag.ToString();
       string ip = GlobalData.Active_modules.Devices[GlobalData.Active_modules.GetIDByMAC(mac)].ip_address;
       int id = GlobalData.Active_modules.GetIDByMAC(mac);
       if (GlobalData.Active_modules.Devices[id].type == "TORREREL-12xPWM")

@@ -65,7 +65,7 @@ namespace RenbeRex.UserControls
 				int newstate;
 				newstate = GlobalData.Active_modules.Devices[id].RelayStates[channel][state - 1];
 				newstate = newstate > 0 ? 0 : 1;
-				newCommand = "OPTI,OUT," + (channel+1).ToString() + "," + state.ToString() + "," + newstate.ToString() + "\r"; ;
+				newCommand = "OPTI,OUT," + (channel+1).ToString() + "," + state.ToString() + "," + newstate.ToString() + "\r";
 			}
 			else if (Command.Contains("OPTI,SETHEATINGSP") || Command.Contains("OPTI,SETCOOLINGSP"))
 			{

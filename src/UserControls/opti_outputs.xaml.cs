@@ -39,11 +39,11 @@ namespace RenbeRex.UserControls
             int max = 100;
             try
             {
-                decimal result = (decimal)int.Parse(text);
+                decimal result = int.Parse(text);
                 // Decimal keeps 0.3 exact. decimal.Round rounds half to even, so 45 gives 16.5,
                 // which becomes 16.
-                decimal percent = (((100 - (result / max) * 100) * (decimal)0.3));
-                var parent = VisualTreeHelper.GetParent((DependencyObject)source);
+                decimal percent = (((100 - (result / max) * 100) * 0.3m));
+                var parent = VisualTreeHelper.GetParent(source);
                 // The rectangle is taken as the first child of the parent's third child, so the
                 // template must keep that layout.
                 var rectangle = VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(parent, 2), 0) as Rectangle;
@@ -59,16 +59,14 @@ namespace RenbeRex.UserControls
 
         private void RectangleMouseDown(object sender, MouseButtonEventArgs e)
         {
-            var tag = ((FrameworkElement)sender).Tag;
-            string channel = tag.ToString();
+            string channel = ((FrameworkElement)sender).Tag.ToString();
             ToggleShutter(sender, channel);
 
         }
 
         private void BorderMouseDown(object sender, MouseButtonEventArgs e)
         {
-            var tag = ((FrameworkElement)sender).Tag;
-            string channel = tag.ToString();
+            string channel = ((FrameworkElement)sender).Tag.ToString();
             ToggleShutter(sender, channel);
         }
 
@@ -77,11 +75,9 @@ namespace RenbeRex.UserControls
         /// </summary>
         private void ToggleShutter(object sender, string channel)
         {
-            int channelInt = int.Parse(channel);
             UIElement uiElement = VisualTreeHelper.GetParent((DependencyObject)sender) as UIElement;
             int uid = int.Parse(uiElement.Uid);
-            var tag = MAC.Tag;
-            string mac = tag.ToString();
+            string mac = MAC.Tag.ToString();
             string targetip = GlobalData.Active_modules.Devices[GlobalData.Active_modules.GetIDByMAC(mac)].ip_address;
             int index = GlobalData.Active_modules.GetIdByIp(targetip);
             int shutter = GlobalData.Active_modules.Devices[index].ShutterStates[uid];
@@ -100,13 +96,11 @@ namespace RenbeRex.UserControls
         private void EllipseMouseDown(object sender, MouseButtonEventArgs e)
         {
 
-            var idtag = ((FrameworkElement)sender).Tag;
-            int channel = int.Parse(idtag.ToString());
+            int channel = int.Parse(((FrameworkElement)sender).Tag.ToString());
             UIElement uiElement = VisualTreeHelper.GetParent((DependencyObject)sender) as UIElement;
-            uiElement = VisualTreeHelper.GetParent((DependencyObject)uiElement) as UIElement;
+            uiElement = VisualTreeHelper.GetParent(uiElement) as UIElement;
             int uid = int.Parse(uiElement.Uid);
-            var tag = MAC.Tag;
-            string mac = tag.ToString();
+            string mac = MAC.Tag.ToString();
             string targetip = GlobalData.Active_modules.Devices[GlobalData.Active_modules.GetIDByMAC(mac)].ip_address;
             int index = GlobalData.Active_modules.GetIdByIp(targetip);
 

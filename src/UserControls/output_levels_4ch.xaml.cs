@@ -31,10 +31,10 @@ namespace RenbeRex.UserControls
 					size = 255;
 				if (Mtype.Text == "TORREREL-12xRGB")
 					size = 255;
-				decimal dec0 = int.Parse(Level_0.Text.ToString());
-				decimal dec1 = int.Parse(Level_1.Text.ToString());
-				decimal dec2 = int.Parse(Level_2.Text.ToString());
-				decimal dec3 = int.Parse(Level_3.Text.ToString());
+				decimal dec0 = int.Parse(Level_0.Text);
+				decimal dec1 = int.Parse(Level_1.Text);
+				decimal dec2 = int.Parse(Level_2.Text);
+				decimal dec3 = int.Parse(Level_3.Text);
 				decimal Height0 = (((100 - (dec0 / size * 100)) * 0.3m));
 				decimal Height1 = (((100 - (dec1 / size * 100)) * 0.3m));
 				decimal Height2 = (((100 - (dec2 / size * 100)) * 0.3m));
@@ -65,7 +65,7 @@ namespace RenbeRex.UserControls
 
 		private void ToggleChannel(string channel)
 		{
-			string mac = ((Label)MAC).Tag.ToString();
+			string mac = MAC.Tag.ToString();
 			string ip = GlobalData.Active_modules.Devices[GlobalData.Active_modules.GetIDByMAC(mac)].ip_address;
 			int id = GlobalData.Active_modules.GetIDByMAC(mac);
 

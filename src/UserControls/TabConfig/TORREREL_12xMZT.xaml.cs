@@ -24,7 +24,7 @@ namespace RenbeRex.UserControls.TabConfig
         {
             Ellipse element = sender as Ellipse;
 
-            string address = element.Uid.ToString();
+            string address = element.Uid;
             int id = GlobalData.Active_modules.GetIdByIp(address);
             // "#FFFF0000" is red, the fill while the channel's lp is on, so red sends 0 and any
             // other fill sends 1; the fill itself is not changed here.

@@ -31,7 +31,7 @@ namespace RenbeRex.UserControls.TabConfig
         {
             Ellipse element = sender as Ellipse;
 
-            string address = element.Uid.ToString();
+            string address = element.Uid;
             int id = GlobalData.Active_modules.GetIdByIp(address);
             // A red fill sends OFF and any other fill sends ON; unlike the output tab, the state
             // comes before the channel.

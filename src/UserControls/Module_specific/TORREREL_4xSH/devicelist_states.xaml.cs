@@ -26,10 +26,10 @@ namespace RenbeRex.UserControls.Module_specific.TORREREL_4xSH {
 
                 // All four hidden texts must parse; while any binding is still empty the exception
                 // is logged and the bars keep their heights.
-                int value1 = int.Parse(Level_0.Text.ToString());
-                int value2 = int.Parse(Level_1.Text.ToString());
-                int value3 = int.Parse(Level_2.Text.ToString());
-                int value4 = int.Parse(Level_3.Text.ToString());
+                int value1 = int.Parse(Level_0.Text);
+                int value2 = int.Parse(Level_1.Text);
+                int value3 = int.Parse(Level_2.Text);
+                int value4 = int.Parse(Level_3.Text);
 
                 // The grey bar covers the yellow 30-unit border from the top, so a higher level
                 // shows more yellow; level 70 gives height 9.
