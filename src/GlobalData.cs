@@ -18,7 +18,7 @@ namespace RenbeRex
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        // Метод для уведомления об изменении свойства
+        // Notifies bindings that a property has changed
         private void NotifyPropertyChanged([CallerMemberName] String propertyName = "")
         {
             // The event is copied by the null-conditional call, so a handler removed at the same
@@ -164,7 +164,7 @@ namespace RenbeRex
         public static Logger2 EventLog = new Logger2();
         public static Logger2 SystemLog = new Logger2();
         public static Logger2 CommLog = new Logger2();
-        public static int DoubledIndex = 0;
+        public static int DoubleClickedIndex = 0;
         /// <summary>
         /// Uses the locked collection so commands can be queued from any thread while the interface
         /// is bound to it.

@@ -8,7 +8,7 @@ using System.Collections.ObjectModel;
 namespace RenbeRex.UserControls
 {
     /// <summary>
-    /// ChannelNames.xaml に対する相互作用ロジック
+    /// Interaction logic for ChannelNames.xaml
     /// </summary>
     public partial class ChannelNames : UserControl
     {

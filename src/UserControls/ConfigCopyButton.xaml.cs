@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace RenbeRex.UserControls
 {
     /// <summary>
-    /// ConfigCopyButton.xaml に対する相互作用ロジック
+    /// Interaction logic for ConfigCopyButton.xaml
     /// </summary>
     public partial class ConfigCopyButton : UserControl
     {

@@ -6,7 +6,7 @@ using System.Diagnostics;
 namespace RenbeRex.UserControls
 {
     /// <summary>
-    /// DeviceList.xaml に対する相互作用ロジック
+    /// Interaction logic for DeviceList.xaml
     /// </summary>
     public partial class DeviceList : UserControl
     {
@@ -22,7 +22,7 @@ namespace RenbeRex.UserControls
             DataGridRow dr = sender as DataGridRow;
             // Records the double-clicked row's index in shared state before the module's page
             // opens.
-            GlobalData.DoubledIndex = dr.GetIndex();
+            GlobalData.DoubleClickedIndex = dr.GetIndex();
             var info = new ProcessStartInfo()
             {
                 FileName = "http://admin:DEVICE_PASSWORD@" + GlobalData.Active_modules.Devices[dr.GetIndex()].ip_address + "/?",

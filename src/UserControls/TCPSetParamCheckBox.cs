@@ -1,10 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using System.Data;
-using System.Data.SqlTypes;
-
-
 namespace RenbeRex.UserControls
 {
 	/// <summary>

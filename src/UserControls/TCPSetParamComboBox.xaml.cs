@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
-using System.Windows.Media.Media3D;
 using System.Windows.Controls.Primitives;
 namespace RenbeRex.UserControls;
 /// <summary>
