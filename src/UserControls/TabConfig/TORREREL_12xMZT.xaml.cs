@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using System.Windows.Shapes;
 
 namespace RenbeRex.UserControls.TabConfig
@@ -26,9 +27,9 @@ namespace RenbeRex.UserControls.TabConfig
 
             string address = element.Uid;
             int id = GlobalData.Active_modules.GetIdByIp(address);
-            // "#FFFF0000" is red, the fill while the channel's lp is on, so red sends 0 and any
-            // other fill sends 1; the fill itself is not changed here.
-            int status = element.Fill.ToString() == "#FFFF0000" ? 0 : 1;
+            // Red is the fill while the channel's lp is on, so red sends 0 and any other fill sends
+            // 1; the fill itself is not changed here.
+            int status = element.Fill.ToString() == Brushes.Red.ToString() ? 0 : 1;
             // The ellipse Tag is the channel number, for example Tag 3 on red gives "FN,LP,3,0".
             string command =  "FN,LP," + element.Tag?.ToString() + "," + status.ToString();
             GlobalData.TCPSendQueueAdd(address, command);

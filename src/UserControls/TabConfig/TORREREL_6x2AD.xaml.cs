@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Media;
 using System.Windows.Shapes;
 
 namespace RenbeRex.UserControls.TabConfig
@@ -35,7 +36,7 @@ namespace RenbeRex.UserControls.TabConfig
             int id = GlobalData.Active_modules.GetIdByIp(address);
             // A red fill sends OFF and any other fill sends ON; unlike the output tab, the state
             // comes before the channel.
-            string status = element.Fill.ToString() == "#FFFF0000" ? "OFF" : "ON";
+            string status = element.Fill.ToString() == Brushes.Red.ToString() ? "OFF" : "ON";
             // For example, a red ellipse with Tag 5 gives "FN,DIMMING,OFF,5".
             string command = "FN,DIMMING," + status + "," + element.Tag?.ToString();
             GlobalData.TCPSendQueueAdd(address, command);
